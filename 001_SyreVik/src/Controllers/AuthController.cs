@@ -1,0 +1,105 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Mvc;
+using SyreVik.Models;
+using SyreVik.Services;
+
+namespace SyreVik.Controllers
+{
+    public enum Games
+    {
+        Surprise,
+        Excursion,
+        MasterClass,
+        Entertainment,
+        Sport,
+        Kids,
+        GoodDeeds,
+        Mask,
+        Duck,
+        Butterfly,
+    }
+    
+    [ApiController]
+    [Route("[controller]")]
+    public class AuthController : ControllerBase
+    {
+        
+        [HttpGet("{code:int}")]
+        public async Task<IActionResult> Authorization(int code)
+        {
+            var databaseService = new DatabaseService();
+            DataBaseHandler dataBaseHandler = new DataBaseHandler();
+
+            var codes = await databaseService.GetCitiesCodesAsync();
+            var citiesCodes = codes.Find(c => c.key == code);
+            
+            if (citiesCodes != null)
+            {
+                await dataBaseHandler.AddNewClient(citiesCodes.cityEnum);
+                return StatusCode(200);
+            }
+
+            var reservedKeys = new List<int>();
+            foreach (var codesKey in codes)
+                reservedKeys.AddRange(new int[] { codesKey.key, codesKey.adminKey });
+            
+            if (!reservedKeys.Contains(code))
+                return StatusCode(403);
+            
+            return StatusCode(404);
+        }
+        
+        [HttpGet("admin/{code:int}")]
+        public async Task<IActionResult> AdminAuthorization(int code)
+        {
+            var databaseService = new DatabaseService();
+            DataBaseHandler dataBaseHandler = new DataBaseHandler();
+
+            var codes = await databaseService.GetCitiesCodesAsync();
+            var citiesCodes = codes.Find(c => c.adminKey == code);
+            
+            if (citiesCodes != null)
+            {
+                await dataBaseHandler.AddNewAdmin(citiesCodes.cityEnum);
+                return StatusCode(200);
+            }
+            
+            var reservedKeys = new List<int>();
+            foreach (var codesKey in codes)
+                reservedKeys.AddRange(new int[] { codesKey.key, codesKey.adminKey });
+            
+            if (!reservedKeys.Contains(code))
+                return StatusCode(403);
+            
+            return StatusCode(404);
+        }
+        
+        [HttpGet("secretcode/{cityId:int}")]
+        public async Task<IActionResult> GetAuthorizationCodeAsync(int cityId)
+        {                
+            var databaseService = new DatabaseService();
+            var citiesCodes = await databaseService.GetCitiesCodesAsync();
+
+            foreach (var cityCode in citiesCodes)
+            {
+                if (cityCode.cityEnum == (Cities)cityId)
+                {
+                    return StatusCode(200, cityCode.adminKey);
+                }
+            }
+            
+            return BadRequest();
+        }
+        
+        [HttpGet("all")]
+        public async Task<IActionResult> GetAllCodes()
+        {
+            var databaseService = new DatabaseService();
+            
+            var citiesCodes = await databaseService.GetCitiesCodesAsync();
+            
+            return StatusCode(200, citiesCodes);
+        }
+    }
+}
