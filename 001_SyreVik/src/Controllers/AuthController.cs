@@ -6,20 +6,6 @@ using SyreVik.Services;
 
 namespace SyreVik.Controllers
 {
-    public enum Games
-    {
-        Surprise,
-        Excursion,
-        MasterClass,
-        Entertainment,
-        Sport,
-        Kids,
-        GoodDeeds,
-        Mask,
-        Duck,
-        Butterfly,
-    }
-    
     [ApiController]
     [Route("[controller]")]
     public class AuthController : ControllerBase

@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Microsoft.Extensions.Options;
 using MongoDB.Driver;
 using SyreVik.Models;
+using Tag = SyreVik.Models.Tag;
 
 namespace SyreVik.Services
 {
