@@ -49,6 +49,9 @@ namespace SyreVik.Services
                 case Models.Client client:
                     await MongoService.Client.UpdateMongoAsync(client.id, client);
                     break;
+                case CityUniqueCode code:
+                    await MongoService.CityUniqueCodes.UpdateMongoAsync(code.id, code);
+                    break;
                 case Tag tag:
                     await MongoService.Tags.UpdateMongoAsync(tag.id, tag);
                     break;
