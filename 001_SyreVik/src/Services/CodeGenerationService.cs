@@ -38,6 +38,11 @@ namespace SyreVik.Services
             {Cities.Serbia, "Сербия"}
         };
 
+        public CodeGenerationService()
+        {
+            Task.Run(InitKeys);
+        }
+
         public async Task InitKeys()
         {
             var databaseService = new DatabaseService();
