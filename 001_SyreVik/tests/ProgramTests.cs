@@ -22,9 +22,6 @@ namespace SyreVik.Tests
         private async Task<List<Client>> BestOf(Cities city) =>
             await _program.Http.GetFromJsonAsync<List<Client>>($"/Game/best/{_program.City(city).key}");
 
-        private async Task<HttpStatusCode> StatusOf(string route) =>
-            (await _program.Http.GetAsync(route)).StatusCode;
-
         [Fact]
         public void StartStoresEachCityDistinctFourDigitKeys()
         {
@@ -41,7 +38,7 @@ namespace SyreVik.Tests
             var id = Assert.Single(await BestOf(Cities.Perm)).id;
 
             foreach (var game in new[] { Games.Excursion, Games.Excursion, Games.Surprise })
-                Assert.Equal(HttpStatusCode.OK, await StatusOf($"/Game/find?id={id}&game={game}"));
+                Assert.Equal(HttpStatusCode.OK, await _program.StatusOf($"/Game/find?id={id}&game={game}"));
             Assert.Equal(new[] { Games.Excursion }, Assert.Single(await BestOf(Cities.Perm)).games);
         }
 
@@ -72,9 +69,9 @@ namespace SyreVik.Tests
         [Fact]
         public async Task GameRoutesAnswerErrors()
         {
-            Assert.Equal(HttpStatusCode.BadRequest, await StatusOf("/Game/find?id=nobody&game=1"));
-            Assert.Equal(HttpStatusCode.BadRequest, await StatusOf("/Game/best/-1"));
-            Assert.Equal(HttpStatusCode.BadRequest, await StatusOf("/Game/tags/-1"));
+            Assert.Equal(HttpStatusCode.BadRequest, await _program.StatusOf("/Game/find?id=nobody&game=1"));
+            Assert.Equal(HttpStatusCode.BadRequest, await _program.StatusOf("/Game/best/-1"));
+            Assert.Equal(HttpStatusCode.BadRequest, await _program.StatusOf("/Game/tags/-1"));
         }
     }
 }

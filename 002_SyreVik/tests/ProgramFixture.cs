@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.Net.Http.Json;
 using System.Threading.Tasks;
@@ -37,5 +38,7 @@ namespace SyreVik.Tests
         public async Task DisposeAsync() => await _factory.DisposeAsync();
 
         public CityUniqueCode City(Cities city) => Codes.Find(c => c.cityEnum == city);
+
+        public async Task<HttpStatusCode> StatusOf(string route) => (await Http.GetAsync(route)).StatusCode;
     }
 }

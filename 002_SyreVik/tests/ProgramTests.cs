@@ -23,9 +23,6 @@ namespace SyreVik.Tests
         private async Task<List<Client>> ClientsOf(Cities city) =>
             (await new DatabaseService().GetClientsAsync()).FindAll(c => c.city == city);
 
-        private async Task<HttpStatusCode> StatusOf(string route) =>
-            (await _program.Http.GetAsync(route)).StatusCode;
-
         [Fact]
         public void StartSetsEachCityADistinctSixDigitKey()
         {
@@ -37,14 +34,14 @@ namespace SyreVik.Tests
         [Fact]
         public async Task PlayerSignsInWithTheCityKey()
         {
-            Assert.Equal(HttpStatusCode.OK, await StatusOf($"/Auth/{_program.City(Cities.Kazan).key}"));
+            Assert.Equal(HttpStatusCode.OK, await _program.StatusOf($"/Auth/{_program.City(Cities.Kazan).key}"));
             Assert.False(Assert.Single(await ClientsOf(Cities.Kazan)).isAdmin);
         }
 
         [Fact]
         public async Task AdminSignsInWithTheCityAdminKey()
         {
-            Assert.Equal(HttpStatusCode.OK, await StatusOf($"/Auth/admin/{_program.City(Cities.Ufa).adminKey}"));
+            Assert.Equal(HttpStatusCode.OK, await _program.StatusOf($"/Auth/admin/{_program.City(Cities.Ufa).adminKey}"));
             Assert.True(Assert.Single(await ClientsOf(Cities.Ufa)).isAdmin);
         }
 
@@ -59,11 +56,11 @@ namespace SyreVik.Tests
         public async Task AuthRefusesWrongCodes()
         {
             var city = _program.City(Cities.Serbia);
-            Assert.Equal(HttpStatusCode.Forbidden, await StatusOf("/Auth/-1"));
-            Assert.Equal(HttpStatusCode.NotFound, await StatusOf($"/Auth/{city.adminKey}"));
-            Assert.Equal(HttpStatusCode.Forbidden, await StatusOf("/Auth/admin/-1"));
-            Assert.Equal(HttpStatusCode.NotFound, await StatusOf($"/Auth/admin/{city.key}"));
-            Assert.Equal(HttpStatusCode.BadRequest, await StatusOf("/Auth/secretcode/99"));
+            Assert.Equal(HttpStatusCode.Forbidden, await _program.StatusOf("/Auth/-1"));
+            Assert.Equal(HttpStatusCode.NotFound, await _program.StatusOf($"/Auth/{city.adminKey}"));
+            Assert.Equal(HttpStatusCode.Forbidden, await _program.StatusOf("/Auth/admin/-1"));
+            Assert.Equal(HttpStatusCode.NotFound, await _program.StatusOf($"/Auth/admin/{city.key}"));
+            Assert.Equal(HttpStatusCode.BadRequest, await _program.StatusOf("/Auth/secretcode/99"));
             Assert.Empty(await ClientsOf(Cities.Serbia));
         }
 
@@ -74,7 +71,7 @@ namespace SyreVik.Tests
             var id = Assert.Single(await ClientsOf(Cities.Perm)).id;
 
             for (var game = 0; game < 9; game++)
-                Assert.Equal(HttpStatusCode.BadRequest, await StatusOf($"/Game/find?id={id}&game={game}"));
+                Assert.Equal(HttpStatusCode.BadRequest, await _program.StatusOf($"/Game/find?id={id}&game={game}"));
             Assert.Equal("1", await _program.Http.GetStringAsync($"/Game/find?id={id}&game=9"));
             Assert.NotNull(Assert.Single(await ClientsOf(Cities.Perm)).gameFinishedDate);
         }
@@ -108,10 +105,10 @@ namespace SyreVik.Tests
         [Fact]
         public async Task GameRoutesAnswerErrors()
         {
-            Assert.Equal(HttpStatusCode.NotFound, await StatusOf("/Game/find?id=nobody&game=1"));
-            Assert.Equal(HttpStatusCode.BadRequest, await StatusOf($"/Game/best/{_program.City(Cities.Tumen).key}"));
-            Assert.Equal(HttpStatusCode.NotFound, await StatusOf("/Game/best/-1"));
-            Assert.Equal(HttpStatusCode.NotFound, await StatusOf($"/Game/tags/{(int)Cities.Tumen}"));
+            Assert.Equal(HttpStatusCode.NotFound, await _program.StatusOf("/Game/find?id=nobody&game=1"));
+            Assert.Equal(HttpStatusCode.BadRequest, await _program.StatusOf($"/Game/best/{_program.City(Cities.Tumen).key}"));
+            Assert.Equal(HttpStatusCode.NotFound, await _program.StatusOf("/Game/best/-1"));
+            Assert.Equal(HttpStatusCode.NotFound, await _program.StatusOf($"/Game/tags/{(int)Cities.Tumen}"));
         }
     }
 }
