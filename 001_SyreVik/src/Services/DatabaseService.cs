@@ -1,10 +1,6 @@
-using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Microsoft.Extensions.Options;
-using MongoDB.Driver;
 using SyreVik.Models;
-using Tag = SyreVik.Models.Tag;
 
 namespace SyreVik.Services
 {
@@ -15,14 +11,7 @@ namespace SyreVik.Services
             switch (data)
             {
                 case Models.Client client:
-                    try
-                    {
-                        await MongoService.Client.AddMongoAsync(client);
-                    }
-                    catch (Exception e)
-                    {
-                        throw e;
-                    }
+                    await MongoService.Client.AddMongoAsync(client);
                     break;
                 case CityUniqueCode code:
                     await MongoService.CityUniqueCodes.AddMongoAsync(code);
