@@ -81,10 +81,9 @@ namespace SyreVik.Services
 
         public async Task InitKeys()
         {
-            Cities key = Cities.MoscowRedRose;
             for (var i = 0; i < citiesTranslation.Count; i++)
             {
-                key = (Cities)i;
+                var key = (Cities)i;
                 await _databaseService.CreateAsync(new CityUniqueCode
                 {
                     cityEnum = key,
