@@ -69,7 +69,8 @@ namespace SyreVik.Services
             }
             
             var citiesCodes = await databaseService.GetCitiesCodesAsync();
-            var result = citiesCodes.Any() ? citiesCodes : await InitDataBase();
+            if (!citiesCodes.Any())
+                await InitDataBase();
         }
 
         private async Task<List<CityUniqueCode>> GetResultList()
