@@ -18,11 +18,11 @@ namespace SyreVik.Controllers
             DataBaseHandler dataBaseHandler = new DataBaseHandler();
 
             var codes = await databaseService.GetCitiesCodesAsync();
-            var citiesCodes = codes.Find(c => c.key == code);
+            var cityCode = codes.Find(c => c.key == code);
             
-            if (citiesCodes != null)
+            if (cityCode != null)
             {
-                await dataBaseHandler.AddNewClient(citiesCodes.cityEnum);
+                await dataBaseHandler.AddNewClient(cityCode.cityEnum);
                 return StatusCode(200);
             }
 
@@ -43,11 +43,11 @@ namespace SyreVik.Controllers
             DataBaseHandler dataBaseHandler = new DataBaseHandler();
 
             var codes = await databaseService.GetCitiesCodesAsync();
-            var citiesCodes = codes.Find(c => c.adminKey == code);
+            var cityCode = codes.Find(c => c.adminKey == code);
             
-            if (citiesCodes != null)
+            if (cityCode != null)
             {
-                await dataBaseHandler.AddNewAdmin(citiesCodes.cityEnum);
+                await dataBaseHandler.AddNewAdmin(cityCode.cityEnum);
                 return StatusCode(200);
             }
             

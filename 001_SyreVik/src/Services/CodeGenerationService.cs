@@ -51,17 +51,17 @@ namespace SyreVik.Services
             {
                 var resultCitiesCodes = await GetResultList();
                 
-                foreach (var cityCode in citiesTranslation)
+                foreach (var cityTranslation in citiesTranslation)
                 {
-                    var cityCodes = new CityUniqueCode
+                    var cityCode = new CityUniqueCode
                     {
                         key = GenerateRandomCode(resultCitiesCodes),
                         adminKey = GenerateRandomCode(resultCitiesCodes),
-                        cityEnum = cityCode.Key,
-                        city = citiesTranslation[cityCode.Key]
+                        cityEnum = cityTranslation.Key,
+                        city = citiesTranslation[cityTranslation.Key]
                     };
-                    resultCitiesCodes.Add(cityCodes);
-                    await databaseService.CreateAsync(cityCodes);
+                    resultCitiesCodes.Add(cityCode);
+                    await databaseService.CreateAsync(cityCode);
                 }
 
 
