@@ -74,10 +74,10 @@ public class GameController : ControllerBase
         return Ok(sb.ToString());
     }
 
-    [HttpGet("tags/{code:int}")]
-    public async Task<IActionResult> GetTags(int code)
+    [HttpGet("tags/{cityId:int}")]
+    public async Task<IActionResult> GetTags(int cityId)
     {
-        var city = (Cities)code;
+        var city = (Cities)cityId;
         var result = await _databaseService.GetTagsAsync();
         if (result == null) return NotFound();
         
