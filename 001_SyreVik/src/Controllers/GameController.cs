@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Mvc;
 using MongoDB.Bson;
@@ -39,13 +40,13 @@ namespace SyreVik.Controllers
             {
                 if (cityCode.key == key)
                 {
-                    var cityClients = new System.Collections.Generic.List<Client>();
+                    var cityClients = new List<Client>();
                     
                     foreach (var client in clients)
                         if (client.city == cityCode.cityEnum)
                             cityClients.Add(client);
 
-                    var sortedClientsInCity = new System.Collections.Generic.List<Client>();
+                    var sortedClientsInCity = new List<Client>();
                     
                     while (cityClients.Count > 0)
                     {
