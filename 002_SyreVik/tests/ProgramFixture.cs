@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Net;
 using System.Net.Http;
 using System.Net.Http.Json;
 using System.Threading.Tasks;
@@ -24,7 +25,7 @@ namespace SyreVik.Tests
         {
             await new MongoClient("mongodb://localhost:27017").DropDatabaseAsync("SyreVik");
             _factory = new WebApplicationFactory<DatabaseService>();
-            Http = _factory.CreateClient();
+            Http = ClientFrom(IPAddress.Loopback);
             for (var i = 0; i < 100; i++)
             {
                 Codes = await Http.GetFromJsonAsync<List<CityUniqueCode>>("/Auth/all");
@@ -34,6 +35,11 @@ namespace SyreVik.Tests
             }
             throw new TimeoutException("the 24 city codes were not set");
         }
+
+        // The test server gives requests no remote address; the key routes answer only this machine.
+        public HttpClient ClientFrom(IPAddress address) =>
+            new HttpClient(_factory.Server.CreateHandler(c => c.Connection.RemoteIpAddress = address))
+            { BaseAddress = _factory.Server.BaseAddress };
 
         public async Task DisposeAsync() => await _factory.DisposeAsync();
 

@@ -61,6 +61,9 @@ namespace SyreVik.Tests
             Assert.Equal(HttpStatusCode.Forbidden, await _program.StatusOf("/Auth/admin/-1"));
             Assert.Equal(HttpStatusCode.NotFound, await _program.StatusOf($"/Auth/admin/{city.key}"));
             Assert.Equal(HttpStatusCode.BadRequest, await _program.StatusOf("/Auth/secretcode/99"));
+            var remote = _program.ClientFrom(IPAddress.Parse("192.0.2.7"));
+            Assert.Equal(HttpStatusCode.Forbidden, (await remote.GetAsync("/Auth/all")).StatusCode);
+            Assert.Equal(HttpStatusCode.Forbidden, (await remote.GetAsync($"/Auth/secretcode/{(int)Cities.Serbia}")).StatusCode);
             Assert.Empty(await ClientsOf(Cities.Serbia));
         }
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Net;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Mvc;
 using SyreVik.Models;
@@ -64,6 +65,9 @@ namespace SyreVik.Controllers
         [HttpGet("secretcode/{cityId:int}")]
         public async Task<IActionResult> GetAuthorizationCodeAsync(int cityId)
         {                
+            if (!IsLocalRequest())
+                return StatusCode(403);
+            
             var databaseService = new DatabaseService();
             var citiesCodes = await databaseService.GetCitiesCodesAsync();
 
@@ -81,11 +85,18 @@ namespace SyreVik.Controllers
         [HttpGet("all")]
         public async Task<IActionResult> GetAllCodes()
         {
+            if (!IsLocalRequest())
+                return StatusCode(403);
+            
             var databaseService = new DatabaseService();
             
             var citiesCodes = await databaseService.GetCitiesCodesAsync();
             
             return StatusCode(200, citiesCodes);
         }
+        
+        // the city keys are handed out only to a caller on this machine
+        private bool IsLocalRequest() =>
+            HttpContext.Connection.RemoteIpAddress is { } address && IPAddress.IsLoopback(address);
     }
 }
