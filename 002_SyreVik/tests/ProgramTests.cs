@@ -75,6 +75,7 @@ namespace SyreVik.Tests
 
             for (var game = 0; game < 9; game++)
                 Assert.Equal(HttpStatusCode.BadRequest, await _program.StatusOf($"/Game/find?id={id}&game={game}"));
+            Assert.Equal(HttpStatusCode.BadRequest, await _program.StatusOf($"/Game/find?id={id}&game=0"));
             Assert.Equal("1", await _program.Http.GetStringAsync($"/Game/find?id={id}&game=9"));
             Assert.NotNull(Assert.Single(await ClientsOf(Cities.Perm)).gameFinishedDate);
         }

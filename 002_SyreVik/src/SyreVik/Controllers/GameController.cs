@@ -29,6 +29,8 @@ public class GameController : ControllerBase
         var client = clients.Find(x => x.id == id);
         if (client == null)
             return NotFound();
+        if (client.games.Contains(game))
+            return BadRequest();
         client.games.Add(game);
         await _databaseService.UpdateAsync(client);
 
