@@ -101,8 +101,7 @@ namespace SyreVik.Tests
             var tag = Assert.Single(await _program.Http.GetFromJsonAsync<List<Tag>>(route));
             Assert.Equal("first", tag.description);
 
-            tag.description = "second";
-            await _program.Http.PostAsJsonAsync("/Game/tags/add", tag);
+            await _program.Http.PostAsJsonAsync("/Game/tags/add", new Tag { game = Games.Duck, description = "second", city = Cities.Tula });
             Assert.Equal("second", Assert.Single(await _program.Http.GetFromJsonAsync<List<Tag>>(route)).description);
         }
 

@@ -107,6 +107,7 @@ public class GameController : ControllerBase
         }
         else
         {
+            tag.id = tagsInUse.Find(x => x.game == tag.game && x.city == tag.city).id;
             await _databaseService.UpdateAsync(tag);
         }
     }
