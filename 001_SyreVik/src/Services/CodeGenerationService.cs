@@ -56,11 +56,11 @@ namespace SyreVik.Services
                     var cityCode = new CityUniqueCode
                     {
                         key = GenerateRandomCode(resultCitiesCodes),
-                        adminKey = GenerateRandomCode(resultCitiesCodes),
                         cityEnum = cityTranslation.Key,
                         city = citiesTranslation[cityTranslation.Key]
                     };
                     resultCitiesCodes.Add(cityCode);
+                    cityCode.adminKey = GenerateRandomCode(resultCitiesCodes);
                     await databaseService.CreateAsync(cityCode);
                 }
 
@@ -86,7 +86,7 @@ namespace SyreVik.Services
         private int GenerateRandomCode(List<CityUniqueCode> resultCitiesCodes)
         {
             int random = RandomNumberGenerator.GetInt32(1000, 10000);
-            var any = resultCitiesCodes.Any(c => c.key == random);
+            var any = resultCitiesCodes.Any(c => c.key == random || c.adminKey == random);
 
             if (any)
                 return GenerateRandomCode(resultCitiesCodes);

@@ -102,7 +102,7 @@ namespace SyreVik.Services
             for (int i = 0; i < citiesCodes.Count; i++)
             {
                 var randomCode = RandomNumberGenerator.GetInt32(100000, 1000000);
-                while (codesInUse.Contains(randomCode))
+                while (codesInUse.Contains(randomCode) || citiesCodes.Exists(c => c.adminKey == randomCode))
                 {
                     randomCode = RandomNumberGenerator.GetInt32(100000, 1000000);
                     await Task.Yield();
