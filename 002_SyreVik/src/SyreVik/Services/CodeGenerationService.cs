@@ -70,8 +70,16 @@ namespace SyreVik.Services
                     {
                         _logger.LogWarning("смена кода (" + DateTime.UtcNow.ToShortTimeString() + ")");
                         
-                        await UpdateCityCodes();
-                        _triggerDate += TimeSpan.FromDays(1);
+                        try
+                        {
+                            await UpdateCityCodes();
+                            _triggerDate += TimeSpan.FromDays(1);
+                        }
+                        catch (Exception e)
+                        {
+                            // _triggerDate остаётся прежней: смена повторится через секунду
+                            _logger.LogError(e, "смена кода не удалась");
+                        }
                     }
                     
                     await Task.Delay(1000);
